@@ -34,7 +34,7 @@ namespace SyncCalendar
             // The foreach casts every item to an appointment, so a calendar entry of another item
             // type would throw here.
             foreach (Outlook.AppointmentItem olItem in olItems)
-                if (!isCategory || (olItem.Categories != null && olItem.Categories.Contains(category)))
+                if (!isCategory || (olItem.Categories != null && olItem.Categories.Contains(this.category)))
                     outlookList.Add(olItem.EntryID, olItem);
         }
 
