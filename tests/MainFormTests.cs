@@ -137,11 +137,11 @@ namespace SyncCalendar.Tests
 			((CheckBox)form.Controls["chkReminder"]).Checked = reminder;
 		}
 
-		private void Sync(string category, bool reminder = false, string pass = Pass, params string[] dialogAnswers)
+		private void Sync(string category, bool reminder = false, params string[] dialogAnswers)
 		{
 			Run(() =>
 			{
-				Fill(url, User, pass, category, reminder);
+				Fill(url, User, Pass, category, reminder);
 				Click("btnSync", dialogAnswers);
 			});
 		}
@@ -347,10 +347,10 @@ namespace SyncCalendar.Tests
 			Outlook.AppointmentItem item = OutlookItem("Meeting");
 			item.Subject = "Outlook's meeting";
 			item.Save();
-			Sync("", false, Pass, "Cancel");
+			Sync("", false, "Cancel");
 			Assert.Equal("Google's meeting", GoogleEntries().Single().Title.Text);
 			Assert.Equal("Outlook's meeting", OutlookItems().Single().Subject);
-			Sync("", false, Pass, "No");
+			Sync("", false, "No");
 			Assert.Equal("Outlook's meeting", GoogleEntries().Single().Title.Text);
 			Assert.Equal(2, messages.Count(message => message.Contains("Both calendars are modified!")));
 			Sync("");
