@@ -164,10 +164,13 @@ namespace SyncCalendar.Tests
 		{
 			List<EventEntry> entries = new List<EventEntry>();
 			EventQuery query = new EventQuery { Uri = new Uri(url), StartTime = DateTime.Now.AddYears(-1) };
-			for (EventFeed feed = google.Query(query); feed != null; feed = feed.NextChunk == null ? null : google.Query(query))
+			EventFeed feed = google.Query(query);
+			entries.AddRange(feed.Entries);
+			while (feed.NextChunk != null)
 			{
+				query.Uri = new Uri(feed.NextChunk);
+				feed = google.Query(query);
 				entries.AddRange(feed.Entries);
-				query.Uri = new Uri(feed.NextChunk ?? url);
 			}
 			return entries;
 		}
