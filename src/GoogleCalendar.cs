@@ -190,11 +190,11 @@ namespace SyncCalendar
 				newTime.EndTime = oItem.End;
 				entry.Times.Clear();
 				entry.Times.Add(newTime);
-				// a fresh Reminder replaces any existing one, so with reminders off or unset in
-				// Outlook the previous Google reminder is dropped
-				entry.Reminder = new Google.GData.Extensions.Reminder();
+				// the reminder is replaced only when reminders are synchronised and set in Outlook;
+				// otherwise the existing Google reminder is kept
 				if (remind && oItem.Reminder)
 				{
+					entry.Reminder = new Google.GData.Extensions.Reminder();
 					entry.Reminder.Minutes = oItem.ReminderMinutesBeforeStart;
 				}
 				// Update returns the stored entry; its Updated time becomes the new LastMod so the

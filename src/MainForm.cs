@@ -46,9 +46,10 @@ namespace SyncCalendar
 		{
 			if (openFileDialog.ShowDialog(this) == DialogResult.OK)
 			{
+				XmlTextReader reader = null;
 				try
 				{
-					XmlTextReader reader = new XmlTextReader(openFileDialog.FileName);
+					reader = new XmlTextReader(openFileDialog.FileName);
 					reader.XmlResolver = null;
 					// elements must appear in exactly this order: URL, User, Group, Reminder, each
 					// inside SyncCalendar
@@ -68,7 +69,6 @@ namespace SyncCalendar
 					chkReminder.Checked = bool.Parse(reader.ReadString().Trim());
 					reader.ReadEndElement();
 					reader.ReadEndElement();
-					reader.Close();
 				}
 				catch (XmlException)
 				{
@@ -77,6 +77,14 @@ namespace SyncCalendar
 					BtnCancelClick(null, null);
 					MessageBox.Show(this, "Wrong file format!",
 					                "SyncCalendar", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+				finally
+				{
+					// the file is released whether or not it was read completely
+					if (reader != null)
+					{
+						reader.Close();
+					}
 				}
 			}
 		}

@@ -383,7 +383,8 @@ namespace SyncCalendar.Tests
 			item.Body = "changed";
 			item.Save();
 			Sync("", false);
-			Assert.Null(GoogleEntry("Google").Reminder);
+			Assert.Equal("changed", GoogleEntry("Google").Content.Content);
+			Assert.Equal(25, GoogleEntry("Google").Reminder.Minutes);
 		}
 	}
 }
