@@ -46,10 +46,9 @@ namespace SyncCalendar
 		{
 			if (openFileDialog.ShowDialog(this) == DialogResult.OK)
 			{
-				XmlTextReader reader = null;
+				XmlTextReader reader = new XmlTextReader(openFileDialog.FileName);
 				try
 				{
-					reader = new XmlTextReader(openFileDialog.FileName);
 					reader.XmlResolver = null;
 					// elements must appear in exactly this order: URL, User, Group, Reminder, each
 					// inside SyncCalendar
@@ -81,10 +80,7 @@ namespace SyncCalendar
 				finally
 				{
 					// the file is released whether or not it was read completely
-					if (reader != null)
-					{
-						reader.Close();
-					}
+					reader.Close();
 				}
 			}
 		}

@@ -383,8 +383,9 @@ namespace SyncCalendar.Tests
 			item.Body = "changed";
 			item.Save();
 			Sync("", false);
-			Assert.Equal("changed", GoogleEntry("Google").Content.Content);
-			Assert.Equal(25, GoogleEntry("Google").Reminder.Minutes);
+			EventEntry entry = GoogleEntry("Google");
+			Assert.Equal("changed", entry.Content.Content);
+			Assert.Equal(25, entry.Reminder.Minutes);
 		}
 	}
 }
