@@ -18,26 +18,25 @@ namespace SyncCalendar
             ds = new DataSet("SyncCalendar");
             this.form = form;
             DataTable dataTable = new DataTable("Google_Outlook");
-            DataColumn column;
 
             // Both ID columns are unique, so each entry can belong to one pair at most; adding a
             // second pair with the same ID throws.
-            column = new DataColumn("GoogleID", typeof(System.String));
-            column.ReadOnly = true;
-            column.Unique = true;
+            DataColumn googleIDColumn = new DataColumn("GoogleID", typeof(System.String));
+            googleIDColumn.ReadOnly = true;
+            googleIDColumn.Unique = true;
             
-            DataColumn column1 = new DataColumn("GoogleLastModTime", typeof(System.DateTime));
+            DataColumn googleLastModColumn = new DataColumn("GoogleLastModTime", typeof(System.DateTime));
             
-            DataColumn column3 = new DataColumn("OutlookID", typeof(System.String));
-            column3.ReadOnly = true;
-            column3.Unique = true;
+            DataColumn outlookIDColumn = new DataColumn("OutlookID", typeof(System.String));
+            outlookIDColumn.ReadOnly = true;
+            outlookIDColumn.Unique = true;
             
-            DataColumn column2 = new DataColumn("OutlookLastModTime", typeof(System.DateTime));
+            DataColumn outlookLastModColumn = new DataColumn("OutlookLastModTime", typeof(System.DateTime));
 
-            dataTable.Columns.Add(column);
-            dataTable.Columns.Add(column1);
-            dataTable.Columns.Add(column3);
-            dataTable.Columns.Add(column2);
+            dataTable.Columns.Add(googleIDColumn);
+            dataTable.Columns.Add(googleLastModColumn);
+            dataTable.Columns.Add(outlookIDColumn);
+            dataTable.Columns.Add(outlookLastModColumn);
 
             ds.Tables.Add(dataTable);
 
@@ -60,7 +59,7 @@ namespace SyncCalendar
         /// the stored one, it counts as changed.
         /// </summary>
         public void Synchronize(GoogleCalendar gCal, OutlookCalendar oCal) {
-            ArrayList deleteIDList = new ArrayList();
+            ArrayList deleteRowList = new ArrayList();
             // Rows are only collected here and removed after the loop, because changing a table's
             // Rows while enumerating it throws.
             foreach (DataRow row in ds.Tables["Google_Outlook"].Rows)
@@ -72,18 +71,18 @@ namespace SyncCalendar
                 CalendarItem oItem = oCal.getCalendarItem(oID);
 
                 if (gItem == null && oItem == null)
-                    deleteIDList.Add(row);
+                    deleteRowList.Add(row);
                 else
                     if (gItem == null)
                     {
                         oCal.Delete(oID);
-                        deleteIDList.Add(row);
+                        deleteRowList.Add(row);
                     }
                     else
                         if (oItem == null)
                         {
                             gCal.Delete(gID);
-                            deleteIDList.Add(row);
+                            deleteRowList.Add(row);
                         }
                         else
                             if (((DateTime)row["GoogleLastModTime"] < gItem.LastMod) && ((DateTime)row["OutlookLastModTime"] < oItem.LastMod))
@@ -137,7 +136,7 @@ namespace SyncCalendar
                                         oCal.RemoveFromList(oID);
                                     }
             }
-            foreach (DataRow row in deleteIDList)
+            foreach (DataRow row in deleteRowList)
                 ds.Tables["Google_Outlook"].Rows.Remove(row);
         }
 
